@@ -1,0 +1,15 @@
+#pragma warning disable 1591
+
+namespace BelveTix.Droid {
+	
+	
+	/// <summary>
+	///  Class containing all of the application's resources.
+	///</summary>
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+	public partial class Resource {
+		static Resource() {
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
