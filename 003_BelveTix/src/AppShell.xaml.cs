@@ -1,4 +1,3 @@
-using PrineFen.DTO;
 using BelveTix.DTO;
 using BelveTix.Helpers;
 using BelveTix.Services;
@@ -29,6 +28,7 @@ namespace BelveTix
             try
             {
                 InitializeComponent();
+                GetVersion();
 
                 PopupNavigation.Instance.PopAsync(true);
                 // This first check runs at once instead of waiting a full minute for the first

@@ -23,6 +23,7 @@ namespace BelveTix.Views
             try
             {
                 InitializeComponent();
+                GetVersion();
                 // Debug is a public field read in the constructor, so only a value that is already
                 // true at this point chooses the prefilled number and checked terms.
                 if (Debug)

@@ -17,8 +17,6 @@ using Mapsui.Widgets.ScaleBar;
 using Point = Mapsui.Geometries.Point;
 using Mapsui;
 using Mapsui.Geometries;
-using Mapsui.Providers;
-using DalveZo.Comunic;
 using BruTile.Predefined;
 
 namespace BelveTix.Views
@@ -114,7 +112,7 @@ namespace BelveTix.Views
                 { Name = "Pizza Manager" };
 
                 // Map.
-                var navigator = new Map()
+                var navigator = new Mapsui.Map()
                 {
                     CRS = "EPSG:3857",
                     Transformation = new MinimalTransformation(),
