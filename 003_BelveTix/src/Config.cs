@@ -20,8 +20,13 @@ namespace BelveTix
                 string Retorno = string.Empty;
 
                 string Url = "https://dev-tunnel.example";
+                string UrlLocal = Environment.GetEnvironmentVariable("BELVETIX_API_URL");
 
-                if (Debug == true)
+                if (!string.IsNullOrEmpty(UrlLocal))
+                {
+                    Retorno = $"{UrlLocal}/api/";
+                }
+                else if (Debug == true)
                 {
                     Retorno = $"{Url}/api/";
                 }
