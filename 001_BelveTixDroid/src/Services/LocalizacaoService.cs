@@ -1,12 +1,10 @@
 using Android.Content;
-using Android.Util;
 using BelveTix.DTO;
 using BelveTix.Helpers;
 using System;
 using BelveTix.Services;
 using BelveTix.Droid;
 using BelveTix.Droid.Helpers;
-using AndroidX.Core.Content;
 using Android.OS;
 
 namespace BelveTix.Droid.Services

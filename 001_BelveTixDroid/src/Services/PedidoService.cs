@@ -1,8 +1,5 @@
-using Android.Content.Res;
 using Android.Media;
-using Android.Locations;
 using Android.Content;
-using Android.Webkit;
 using Android.Net;
 using Android.App;
 using BelveTix.DTO;
@@ -25,7 +22,7 @@ namespace BelveTix.Droid.Services
         {
             try
             {
-                var acesso = new PrineFen.DTO.AcessoDTO
+                var acesso = new AcessoDTO
                 {
                     CodOrganizacao = SessaoHelpers.UsuarioLogado.CodOrganizacao,
                     CodEmpresa = SessaoHelpers.UsuarioLogado.CodEmpresa,
