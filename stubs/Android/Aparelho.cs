@@ -1,6 +1,6 @@
 // Stand-in for the Android device: the state that tests and the launcher set (position, granted permissions,
 // SDK level; locale pt-BR; the app's data folder), the installed app's manifest, the main thread that runs the
-// app, the services it runs, and the log of what happens on it (alerts, opened addresses, sounds, services).
+// app with its timers and clock, the services it runs, and the log of what happens on it (alerts, opened addresses, sounds, services).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -161,6 +161,8 @@ namespace Android
             }
             else if (comando == "permitir")
                 Permitir();
+            else if (comando == "esperar")
+                Principal.Avancar(TimeSpan.FromMinutes(double.Parse(resto, CultureInfo.InvariantCulture)));
             else
                 resposta = Principal.Invocar(() => Tela.Aplicar(comando, resto));
             EsperarOcioso();
@@ -191,7 +193,8 @@ namespace Android
         static int http;
         static long ultimo = Environment.TickCount64;
         readonly BlockingCollection<Action> fila = new BlockingCollection<Action>();
-        readonly List<Timer> temporizadores = new List<Timer>();
+        readonly List<Agendado> temporizadores = new List<Agendado>();
+        long avanco;
         readonly Thread thread;
         int operacoes;
         volatile bool ocupado, parado;
@@ -254,17 +257,47 @@ namespace Android
             return t.Task.GetAwaiter().GetResult();
         }
 
+        /// <summary>The device's clock: real time plus what Avancar moved it on.</summary>
+        long Relogio => Environment.TickCount64 + Interlocked.Read(ref avanco);
+
+        sealed class Agendado { public Timer Timer; public long Proximo, Intervalo; public Func<bool> Callback; }
+
         /// <summary>Device.StartTimer: the callback runs on this thread every interval while it answers true.</summary>
         public void Temporizador(TimeSpan intervalo, Func<bool> callback)
         {
-            Timer t = null;
-            t = new Timer(_ =>
+            var t = new Agendado { Intervalo = (long)intervalo.TotalMilliseconds, Callback = callback };
+            t.Timer = new Timer(_ => Disparar(t));
+            lock (temporizadores)
             {
-                if (!Postar(() => { if (!callback()) t.Dispose(); }))
-                    t.Dispose();
-            });
-            lock (temporizadores) temporizadores.Add(t);
-            t.Change(intervalo, intervalo);
+                temporizadores.Add(t);
+                t.Proximo = Relogio + t.Intervalo;
+                t.Timer.Change(t.Intervalo, Timeout.Infinite);
+            }
+        }
+
+        /// <summary>Posts the timer's ticks that are due by the device's clock and arms it for the next one.</summary>
+        void Disparar(Agendado t)
+        {
+            lock (temporizadores)
+            {
+                if (!temporizadores.Contains(t))
+                    return;
+                for (; t.Proximo <= Relogio; t.Proximo += t.Intervalo)
+                    Postar(() =>
+                    {
+                        lock (temporizadores) if (!temporizadores.Contains(t)) return;
+                        if (!t.Callback())
+                            lock (temporizadores) if (temporizadores.Remove(t)) t.Timer.Dispose();
+                    });
+                t.Timer.Change(Math.Max(0, t.Proximo - Relogio), Timeout.Infinite);
+            }
+        }
+
+        /// <summary>Moves the device's clock on: the timers due by then fire at once, in order.</summary>
+        public void Avancar(TimeSpan tempo)
+        {
+            Interlocked.Add(ref avanco, (long)tempo.TotalMilliseconds);
+            lock (temporizadores) temporizadores.ToList().ForEach(Disparar);
         }
 
         public bool EsperarOcioso(int ms)
@@ -283,7 +316,7 @@ namespace Android
         {
             parado = true;
             fila.CompleteAdding();
-            lock (temporizadores) temporizadores.ForEach(t => t.Dispose());
+            lock (temporizadores) { temporizadores.ForEach(t => t.Timer.Dispose()); temporizadores.Clear(); }
         }
 
         sealed class Observador<T> : IObserver<T>

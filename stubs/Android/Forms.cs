@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android): Forms.Init,
 // FormsAppCompatActivity.LoadApplication, the platform services (main thread, real timers, addresses opened
-// through Android intents) and a headless screen that shows Application.MainPage as text and applies touches.
+// through Android intents) and a headless screen that shows Application.MainPage as text (the Mapsui map view as
+// the state that its renderer would draw) and applies touches.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -190,6 +191,13 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case Button b:
                     linhas.Add(($"{recuo}({b.Text})", b, b));
+                    break;
+                case Mapsui.UI.Forms.MapView m:
+                    var (centro, eu, inv) = (m.Navigator.Center, m.MyLocationLayer.MyLocation, System.Globalization.CultureInfo.InvariantCulture);
+                    linhas.Add((recuo + "mapa: " + string.Join(", ", (m.Map?.Layers.Select(k => (k.GetType().Name + " " + k.Name).Trim()) ?? new string[0])
+                        .Concat(m.Map?.Widgets.Select(w => w.GetType().Name) ?? new string[0])), m, m));
+                    linhas.Add((recuo + "mapa: centro " + (centro == null ? "-" : string.Create(inv, $"{centro.X:F2} {centro.Y:F2}")) + string.Create(inv, $", zoom {m.Navigator.Resolution}")
+                        + ", minha localização " + (eu == null ? "-" : string.Create(inv, $"{eu.Value.Latitude} {eu.Value.Longitude}")) + (m.MyLocationFollow ? " (seguindo)" : ""), null, null));
                     break;
                 case ActivityIndicator a:
                     linhas.Add((a.IsRunning ? recuo + "(carregando)" : null, a, a));

@@ -1,4 +1,4 @@
-// Starts the web service stand-in: dotnet run --project stubs/Api [-- <data file> [port]]
+// Stand-in for the app's web service, started by hand: dotnet run --project stubs/Api [-- <data file> [port]]
 using System;
 using System.IO;
 using System.Threading;

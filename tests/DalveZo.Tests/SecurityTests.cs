@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using DalveZo;
 using Xunit;
 
-namespace BelveTix.Tests
+namespace DalveZo.Tests
 {
     public class SecurityTests
     {
