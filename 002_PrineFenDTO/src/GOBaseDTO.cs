@@ -77,6 +77,7 @@ namespace PrineFen.DTO
     }
 
 
+    [Serializable]
     public class EntregadorLoja
     {
         public string NomeColaborador { get; set; }

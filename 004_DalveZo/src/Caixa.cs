@@ -82,7 +82,7 @@ namespace DalveZo
                     SqlRead.Close();
                     Sql.Close();
 
-                    if (!string.IsNullOrEmpty(Fechamento))
+                    if (CodCaixa == 0 || !string.IsNullOrEmpty(Fechamento))
                     {
                         Caixa.Add(0, false);
                     }

@@ -78,8 +78,8 @@ namespace DalveZo
     internal class ConnectionInternal
     {
 
-        private readonly string Usuario = "sa";
-        private readonly string Senha = "<PASSWORD>";
+        private readonly string Usuario = Environment.GetEnvironmentVariable("DALVEZO_SQL_USUARIO") ?? "sa";
+        private readonly string Senha = Environment.GetEnvironmentVariable("DALVEZO_SQL_SENHA") ?? "<PASSWORD>";
 
         internal string MontarConexaoInternal(string ArquivoConfig, bool MARS)
         {

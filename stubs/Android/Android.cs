@@ -285,7 +285,7 @@ namespace Android.Media
     public class MediaPlayer : Java.Lang.Object
     {
         string fonte;
-        bool preparado, liberado;
+        bool preparado, liberado, erro;
 
         public bool Looping { get; set; }
         public bool IsPlaying { get; private set; }
@@ -293,7 +293,17 @@ namespace Android.Media
         public void SetAudioStreamType(Stream streamtype) => Estado(!liberado);
         public void SetDataSource(string path) { Estado(!liberado && fonte == null); fonte = path; }
         public void SetVolume(float leftVolume, float rightVolume) => Estado(!liberado);
-        public void Prepare() { Estado(!liberado && fonte != null); preparado = true; }
+        /// <summary>A sound from the internet fails to load without a data connection, leaving the player in its error state.</summary>
+        public void Prepare()
+        {
+            Estado(!liberado && !erro && fonte != null);
+            if (Aparelho.Atual.SemRede && fonte.StartsWith("http"))
+            {
+                erro = true;
+                throw new System.IO.IOException("Prepare failed.: status=0x1");
+            }
+            preparado = true;
+        }
 
         public void Start()
         {

@@ -1,5 +1,5 @@
 // Stand-in for the Android device: the state that tests and the launcher set (position, granted permissions,
-// SDK level; locale pt-BR; the app's data folder), the installed app's manifest, the main thread that runs the
+// SDK level, data connection; locale pt-BR; the app's data folder), the installed app's manifest, the main thread that runs the
 // app with its timers and clock, the services it runs, and the log of what happens on it (alerts, opened addresses, sounds, services).
 using System;
 using System.Collections.Concurrent;
@@ -30,6 +30,8 @@ namespace Android
         /// <summary>The GPS fix; null while the device has none (location off).</summary>
         public (double Latitude, double Longitude)? Posicao { get; set; }
         public HashSet<string> Permissoes { get; } = new HashSet<string>();
+        /// <summary>No data connection: media from the internet fails to load (the web service stand-in is still reached).</summary>
+        public bool SemRede { get; set; }
         public string PastaDados { get; }
         public string Pacote { get; private set; }
         public List<string> Eventos { get; } = new List<string>();

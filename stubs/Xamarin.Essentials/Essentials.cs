@@ -51,12 +51,16 @@ namespace Xamarin.Essentials
         public double Longitude { get; set; }
     }
 
-    /// <summary>Reads the device's GPS fix; needs a location permission, and location on (a fix) for a new reading.</summary>
+    /// <summary>Reads the device's GPS fix; needs a location permission, and location on (a fix) for a new reading, which the device logs.</summary>
     public static class Geolocation
     {
         public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Ler(false));
 
-        public static Task<Location> GetLocationAsync(GeolocationRequest request) => Task.FromResult(Ler(true));
+        public static Task<Location> GetLocationAsync(GeolocationRequest request)
+        {
+            Aparelho.Atual.Registrar("localização pedida");
+            return Task.FromResult(Ler(true));
+        }
 
         static Location Ler(bool nova)
         {

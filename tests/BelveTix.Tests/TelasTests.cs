@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using BelveTix.Services;
 using Mapsui.UI.Forms;
 using Xamarin.Forms;
 using Xunit;
@@ -58,6 +60,21 @@ namespace BelveTix.Tests
         }
 
         [Fact]
+        public void ASoundThatFailedToLoadPlaysAtTheNextAlert()
+        {
+            using var celular = new Celular(Dados);
+            var som = DependencyService.Get<IPlaySoundService>();
+
+            celular.Aparelho.SemRede = true;
+            som.PlaySoundNovoPedido();
+            celular.Aparelho.SemRede = false;
+            som.PlaySoundNovoPedido();
+
+            Assert.True(celular.Viu($"som tocando: {Som} (em laço)"));
+            som.StopSoundNovoPedido();
+        }
+
+        [Fact]
         public void MapShowsItsLayersAndFollowsThePositionEveryMinuteUntilLeft()
         {
             using var celular = new Celular(Dados);
@@ -86,21 +103,33 @@ namespace BelveTix.Tests
         }
 
         [Fact]
+        public void WithoutAFixTheMapAsksForANewReadingEachTimeAFailedOneLeavesItWithout()
+        {
+            // location permission without background: no tracking service asks beside the map
+            using var celular = new Celular(Dados, antes: a => a.Permissoes.Add(Android.Aparelho.Fina));
+            celular.Executar(Entrar(Cpf));
+            celular.Executar("menu Minha localização", "esperar 1");
+
+            lock (celular.Aparelho.Eventos)
+                Assert.Equal(3, celular.Aparelho.Eventos.Count(e => e == "localização pedida"));
+        }
+
+        [Fact]
         public void MeusPedidosShowsTheCardsByTheirRulesAndMovesAnOrderThroughItsStepsOnTheService()
         {
             using var celular = new Celular(Dados);
             celular.Executar(Entrar(Cpf));
 
             Assert.Contains("Total de pedido(s): 2\ncartão 1:\n  Pedido Nº: 201\n  Cliente: Maria\n  Telefone: 1133334444\n  ID externo: IF-9\n  Endereço: Rua A, 1\n"
-                + "  Observação: Portão azul\n  Itens do pedido: 1x Pizza1x Suco\n  Forma Pgto.: DINHEIRO\n  Valor a receber: 62,50\n  Valor do troco: 37,50\n  (Iniciar entrega)\n"
-                + "cartão 2:\n  Pedido Nº: 202\n  Cliente: João\n  Endereço: Av. B, 500\n  Itens do pedido: 2x Pastel\n  Forma Pgto.: PIX\n  (Iniciar entrega)\nmenu:",
+                + "  Observação: Portão azul\n  Itens do pedido: 1x Pizza 1x Suco \n  Forma Pgto.: DINHEIRO\n  Valor a receber: R$ 62,50\n  Valor do troco: R$ 37,50\n  (Iniciar entrega)\n"
+                + "cartão 2:\n  Pedido Nº: 202\n  Cliente: João\n  Endereço: Av. B, 500\n  Itens do pedido: 2x Pastel\n  Forma Pgto.: PIX\n  Valor a receber: Pedido já foi pago.\n  (Iniciar entrega)\nmenu:",
                 celular.Executar("menu Meus pedidos"));
-            Assert.Contains("cartão 1:\n  Pedido Nº: 202\n  Cliente: João\n  Endereço: Av. B, 500\n  Itens do pedido: 2x Pastel\n  Forma Pgto.: PIX\n  (Aguardando cliente)\n  (Maps) (Waze)\ncartão 2:\n  Pedido Nº: 201\n",
+            Assert.Contains("cartão 1:\n  Pedido Nº: 202\n  Cliente: João\n  Endereço: Av. B, 500\n  Itens do pedido: 2x Pastel\n  Forma Pgto.: PIX\n  Valor a receber: Pedido já foi pago.\n  (Aguardando cliente)\n  (Maps) (Waze)\ncartão 2:\n  Pedido Nº: 201\n",
                 celular.Executar("tocar Iniciar entrega 2"));
             celular.Executar("tocar Waze", "tocar Maps");
             Assert.True(celular.Viu("abre android.intent.action.VIEW waze://?q=Av.%20B%2C%20500&navigate=yes"));
             Assert.True(celular.Viu("abre android.intent.action.VIEW geo:0,0?q=Av.%20B%2C%20500"));
-            Assert.Contains("Pedido Nº: 202\n  Cliente: João\n  Endereço: Av. B, 500\n  Itens do pedido: 2x Pastel\n  Forma Pgto.: PIX\n  (Confirmar entrega)\ncartão 2:",
+            Assert.Contains("Pedido Nº: 202\n  Cliente: João\n  Endereço: Av. B, 500\n  Itens do pedido: 2x Pastel\n  Forma Pgto.: PIX\n  Valor a receber: Pedido já foi pago.\n  (Confirmar entrega)\ncartão 2:",
                 celular.Executar("tocar Aguardando cliente"));
 
             var tela = celular.Executar("tocar Confirmar entrega");
@@ -153,15 +182,24 @@ namespace BelveTix.Tests
 
             Assert.Contains("Total de pedido(s): 1\ncartão 1:\n  Pedido Nº: 200\n  Cliente: Rita\n  Forma Pgto.: PIX\n  Valor a receber: R$ 40,00\n  Valor do troco: R$ 0,00\n"
                 + "  Hora combinada: 12:40:00\n  Hora entrega: 12:35:00\nmenu:", celular.Executar("menu Minhas entregas"));
+
+            // the next day's history is empty: coming back shows no old card or total
+            lock (celular.Api) celular.Api.Pedidos.RemoveAll(p => p.DataConclusaoPedido != null);
+            var texto = celular.Executar("menu Meu checklist", "menu Minhas entregas");
+            Assert.Contains("\nNão existem pedido(s) no momento.\n", texto);
+            Assert.DoesNotContain("Total de", texto);
+            Assert.DoesNotContain("Pedido Nº", texto);
         }
 
-        [Fact]
-        public void MeuChecklistShowsTheOpenOrdersTheirCountAndTheTotalChangeInPtBr()
+        [Theory]
+        [InlineData("pt-BR", "7,50")]
+        [InlineData("en-US", "7.50")]
+        public void MeuChecklistShowsTheOpenOrdersTheirCountAndTheTotalChangeInTheDevicesCulture(string cultura, string troco)
         {
-            using var celular = new Celular(Dados);
+            using var celular = new Celular(Dados, antes: a => CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(cultura));
             celular.Executar(Entrar(NaoEscolhe));
 
-            Assert.Contains("Total de pedido(s): 2\nTotal de troco: 7,50\ncartão 1:\n  Pedido Nº: 301\n  Cliente: Paula\n  Itens do pedido: 1x Esfiha 1x Suco \n  Forma Pgto.: DINHEIRO\n"
+            Assert.Contains($"Total de pedido(s): 2\nTotal de troco: {troco}\ncartão 1:\n  Pedido Nº: 301\n  Cliente: Paula\n  Itens do pedido: 1x Esfiha 1x Suco \n  Forma Pgto.: DINHEIRO\n"
                 + "  Valor a receber: R$ 25,00\n  Valor do troco: R$ 5,00\ncartão 2:\n  Pedido Nº: 302\n", celular.Executar("menu Meu checklist"));
         }
 

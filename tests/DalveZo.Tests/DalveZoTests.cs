@@ -20,6 +20,16 @@ public class DalveZoTests(SqlFixture db)
         using var c = new SqlConnection(mars);
         c.Open();
         Assert.Equal("PMLOCAL", c.Database);
+
+        // the login comes from the deployment's settings when they are set
+        Environment.SetEnvironmentVariable("DALVEZO_SQL_USUARIO", "pm");
+        Environment.SetEnvironmentVariable("DALVEZO_SQL_SENHA", "s3nha");
+        try { Assert.Equal(Sql2.Replace("User ID=sa; Password=<PASSWORD>", "User ID=pm; Password=s3nha"), new Connection().MontarConexao(db.LocalConfig, false)); }
+        finally
+        {
+            Environment.SetEnvironmentVariable("DALVEZO_SQL_USUARIO", null);
+            Environment.SetEnvironmentVariable("DALVEZO_SQL_SENHA", null);
+        }
     }
 
     [Fact]
@@ -58,6 +68,11 @@ public class DalveZoTests(SqlFixture db)
     {
         Assert.Equal(new Dictionary<int, bool> { [2] = true }, new Caixa().CaixaAberto(SqlFixture.Local));
         Assert.Equal("2#" + new DateTime(2024, 5, 2, 8, 30, 0) + "#", new Caixa().CaixaAberto_Full(SqlFixture.Local));
+
+        // a database with no open cash box answers closed
+        using var server = new SqlServerStandIn(Path.Combine(db.Dir, "semcaixa.db"), 14331);
+        server.Start();
+        Assert.Equal(new Dictionary<int, bool> { [0] = false }, new Caixa().CaixaAberto("Data Source=127.0.0.1,14331; User ID=sa; Password=<PASSWORD>"));
     }
 
     [Fact]

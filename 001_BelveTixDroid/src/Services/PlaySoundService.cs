@@ -25,8 +25,8 @@ namespace BelveTix.Droid.Services
                     _mediaPlayer.Looping = true;
                     _mediaPlayer.SetVolume(1.0f, 1.0f);
                     // Prepare runs synchronously and blocks the calling thread while the URL
-                    // loads. If it throws, the player stays non-null with isPrepared false, so the
-                    // next call retries Prepare.
+                    // loads. If it throws, the player is left in its error state, so the catch
+                    // below releases it and the next call builds a new one.
                     _mediaPlayer.Prepare();
                     isPrepared = true;
                 }
@@ -44,7 +44,7 @@ namespace BelveTix.Droid.Services
                     _mediaPlayer.Start();
                 }
             }
-            catch (System.Exception) { }
+            catch (System.Exception) { if (!isPrepared) StopSoundNovoPedido(); }
         }
 
         public void StopSoundNovoPedido()

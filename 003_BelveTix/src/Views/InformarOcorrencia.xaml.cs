@@ -96,7 +96,7 @@ namespace BelveTix.Views
                             PedidosModel.EnderecoCliente = item.EnderecoCliente;
                             ListaPedidosSelecionado.Add(PedidosModel);
                         }
-                        else
+                        else if (ListaPedidosSelecionado.Count == 0)
                         {
                             IsFieldsVisibleFalse();
                         }
@@ -186,9 +186,8 @@ namespace BelveTix.Views
                 // WhatsApp message is opened either way.
                 if (!String.IsNullOrEmpty(Pedido.CodPedido)) await new InformarOcorrenciaViewModel().Ocorrencia(Debug, Acesso, NrPedido);
 
-                // The label is visible when the last order read had no CodPedido, or when there
-                // are no orders. In either case the message leaves out the order, customer and
-                // address.
+                // The label is visible when no order with a CodPedido was read. Then the message
+                // leaves out the order, customer and address.
                 if (LblNaoHaPedidos.IsVisible)
                 {
                     Texto = "*!!! ATENÇÃO !!!* O entregador "

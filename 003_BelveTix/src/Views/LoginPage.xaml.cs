@@ -46,8 +46,8 @@ namespace BelveTix.Views
             {
                 if (ChkTermoUso.IsChecked)
                 {
-                    // The loading popup is popped on the empty-number and not-found branches, but
-                    // the success path never pops it.
+                    // The loading popup is popped on the empty-number and not-found branches; on
+                    // success the new AppShell pops it as it starts.
                     await PopupNavigation.Instance.PushAsync(new Popups.LoadingPopup());
                     if (String.IsNullOrEmpty(TxtCpf.Text))
                     {

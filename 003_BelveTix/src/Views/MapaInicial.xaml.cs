@@ -203,15 +203,20 @@ namespace BelveTix.Views
 
                         // The fix returned here is stored only in the local and not drawn; the
                         // marker moves on a later tick that reads the last known location.
-                        location = await Geolocation.GetLocationAsync(new GeolocationRequest
+                        try
                         {
-                            DesiredAccuracy = GeolocationAccuracy.Best,
-                            Timeout = TimeSpan.FromSeconds(30)
-                        });
-
-                        // Reset only on normal completion; a timeout or permission exception
-                        // leaves it true and blocks later fresh requests.
-                        LocationRequestInProgress = false;
+                            location = await Geolocation.GetLocationAsync(new GeolocationRequest
+                            {
+                                DesiredAccuracy = GeolocationAccuracy.Best,
+                                Timeout = TimeSpan.FromSeconds(30)
+                            });
+                        }
+                        finally
+                        {
+                            // Reset also after a timeout or permission exception, so a later tick
+                            // can request again.
+                            LocationRequestInProgress = false;
+                        }
                     }
                 }
             }
@@ -332,14 +337,19 @@ namespace BelveTix.Views
                     // with InitPosition.
                     LocationRequestInProgress = true;
 
-                    location = await Geolocation.GetLocationAsync(new GeolocationRequest
+                    try
                     {
-                        DesiredAccuracy = GeolocationAccuracy.Best,
-                        Timeout = TimeSpan.FromSeconds(30)
-                    });
-
-                    // Skipped when GetLocationAsync throws, so the guard then stays set.
-                    LocationRequestInProgress = false;
+                        location = await Geolocation.GetLocationAsync(new GeolocationRequest
+                        {
+                            DesiredAccuracy = GeolocationAccuracy.Best,
+                            Timeout = TimeSpan.FromSeconds(30)
+                        });
+                    }
+                    finally
+                    {
+                        // Also reset when GetLocationAsync throws, so the next tick can try again.
+                        LocationRequestInProgress = false;
+                    }
                 }
             }
             catch (FeatureNotSupportedException fnsEx)

@@ -3,6 +3,7 @@ using BelveTix.Helpers;
 using BelveTix.ViewModel;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Xamarin.Forms;
 
 namespace BelveTix.Views
@@ -83,10 +84,10 @@ namespace BelveTix.Views
                         // space for display, so "a|b" shows as "a b".
                         var ingredientes = string.Join(" ", item.DescricaoPedido.Split('|'));
 
-                        // Replacing "." with "," means the amount is parsed under the device's
-                        // current culture, so it assumes a culture whose decimal separator is a
-                        // comma; the running total stays in decimal to avoid rounding.
-                        troco = troco + Convert.ToDecimal(item.Troco.Replace(".", ","));
+                        // The amount arrives with a dot as its decimal separator, so it is parsed
+                        // the same way whatever the device's culture; the running total stays in
+                        // decimal to avoid rounding.
+                        troco = troco + Convert.ToDecimal(item.Troco, CultureInfo.InvariantCulture);
 
                         pedidos.Add(new PedidoDTO
                         {
@@ -112,6 +113,7 @@ namespace BelveTix.Views
                 {
                     //Exibi a Legenda
                     LblNaoHaPedidos.IsVisible = true;
+                    PedidosCollection.ItemsSource = null;
                 }
 
 

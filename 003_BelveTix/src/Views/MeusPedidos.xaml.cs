@@ -68,8 +68,7 @@ namespace BelveTix.Views
                         if (!string.IsNullOrEmpty(item.CodPedido))
                         {
                             // A valid order shows the total label and hides the "no orders" label.
-                            // An item without CodPedido reverses this, so the label state follows
-                            // whichever item was processed last.
+                            // An item without CodPedido reverses this only while no card was built.
                             IsFieldsVisibleTrue();
                             PedidoDTO _dto = new PedidoDTO();
                             // Every valid order writes the same label. The shown total comes from
@@ -98,14 +97,14 @@ namespace BelveTix.Views
                             //Detalhes do pedido
                             if (item.DescricaoPedido.Contains("|"))
                             {
-                                // Pipe-separated item parts are joined with no separator between
-                                // them, e.g. "2x A|1x B|" becomes "2x A1x B". Empty parts, such as
-                                // the one after a trailing pipe, are dropped. A null
+                                // Pipe-separated item parts are each followed by a space, as on
+                                // the checklist, e.g. "2x A|1x B|" becomes "2x A 1x B ". Empty parts,
+                                // such as the one after a trailing pipe, are dropped. A null
                                 // DescricaoPedido throws here and aborts the whole refresh.
                                 List<string> list_dp = item.DescricaoPedido.Split('|').Where(x => !string.IsNullOrEmpty(x)).ToList();
                                 foreach (var item_dp in list_dp)
                                 {
-                                    _dto.DescricaoPedido += item_dp;
+                                    _dto.DescricaoPedido += item_dp + " ";
                                 }
                             }
                             else
@@ -122,10 +121,9 @@ namespace BelveTix.Views
                                     _dto.ColorFormaPagamento = Color.Red;
                                     _dto.IsVisibleValorReceberLegenda = true;
                                     _dto.IsVisibleValorReceber = true;
-                                    // Receber is a string, so "{0:C}" does not apply currency
-                                    // formatting. Only the dot becomes a comma, e.g. "12.50" is
-                                    // shown as "12,50".
-                                    _dto.Receber = string.Format("{0:C}", item.Receber.Replace(".", ","));
+                                    // Receber is a string: the dot becomes a comma behind the
+                                    // currency symbol, e.g. "12.50" is shown as "R$ 12,50".
+                                    _dto.Receber = string.Format("R$ {0}", item.Receber.Replace(".", ","));
                                 }
                                 if (!item.FormaPagamento.Equals("DINHEIRO", StringComparison.InvariantCultureIgnoreCase))
                                 {
@@ -143,16 +141,16 @@ namespace BelveTix.Views
 
                                 _dto.IsVisibleValorReceberLegenda = true;
                                 _dto.IsVisibleValorReceber = true;
-                                _dto.Receber = string.Format("{0:C}", item.Receber.Replace(".", ","));
+                                _dto.Receber = string.Format("R$ {0}", item.Receber.Replace(".", ","));
                             }
-                            //Valor a receber
-                            if (Convert.ToDecimal(item.Receber) > 0)
+                            //Valor a receber (an order already paid keeps its message)
+                            if (_dto.Receber != "Pedido já foi pago." && Convert.ToDecimal(item.Receber) > 0)
                             {
                                 _dto.IsVisibleValorReceberLegenda = true;
                                 _dto.IsVisibleValorReceber = true;
-                                _dto.Receber = string.Format("{0:C}", item.Receber.Replace(".", ","));
+                                _dto.Receber = string.Format("R$ {0}", item.Receber.Replace(".", ","));
                             }
-                            else
+                            else if (_dto.Receber != "Pedido já foi pago.")
                             {
                                 _dto.IsVisibleValorReceberLegenda = false;
                                 _dto.IsVisibleValorReceber = false;
@@ -162,7 +160,7 @@ namespace BelveTix.Views
                             {
                                 _dto.IsVisibleValorTrocoLegenda = true;
                                 _dto.IsVisibleValorTroco = true;
-                                _dto.Troco = string.Format("{0:C}", item.Troco.Replace(".", ","));
+                                _dto.Troco = string.Format("R$ {0}", item.Troco.Replace(".", ","));
                             }
                             else
                             {
@@ -234,7 +232,7 @@ namespace BelveTix.Views
                             }
                             _listaTratada.Add(_dto);
                         }
-                        else
+                        else if (_listaTratada.Count == 0)
                         {
                             IsFieldsVisibleFalse();
                         }

@@ -87,6 +87,8 @@ namespace BelveTix.Views
                 else
                 {
                     LblNaoHaPedidos.IsVisible = true;
+                    CleanFields();
+                    PedidosCollection.ItemsSource = null;
                 }
             }
             catch (Exception)
