@@ -1,4 +1,4 @@
-// Stands in for SQL Server: serves a SQLite database file over TDS (created from 004_DalveZo/schema.sql when missing).
+// Stands in for SQL Server: serves a SQLite database file over TDS (created from DalveZo/schema.sql when missing).
 // Usage: dotnet run --project stubs/SqlServer -- <database file> [port, 1433]
 using SqlServer;
 
