@@ -43,7 +43,7 @@ namespace BelveTix
                     return true;
                 });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 SessaoHelpers.LimparSessao();
                 return;
@@ -72,7 +72,7 @@ namespace BelveTix
                     App.Current.MainPage = new Views.LoginPage();
                 }));
             }
-            catch (Exception exa) { }
+            catch (Exception) { }
         }
 
         internal async void GetVersion()
@@ -126,7 +126,7 @@ namespace BelveTix
                     LblVersaoApp.Text = "Versão do aplicativo 1.0";
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 LblVersaoApp.Text = "Versão do aplicativo 1.0";
                 return;
@@ -150,7 +150,7 @@ namespace BelveTix
                 var EstacaoMaisProxima = EstacoesVwm.EncontrarEstacaoMaisProxima(Estacoes, Lat, Lng);
                 var Dados = await EstacoesVwm.BuscarDadosEstacaoAsync(EstacaoMaisProxima);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return;
             }
@@ -199,7 +199,7 @@ namespace BelveTix
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 SessaoHelpers.LimparSessao();
                 return;

@@ -38,7 +38,7 @@ namespace BelveTix
 
                 return Retorno;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return string.Empty;
             }

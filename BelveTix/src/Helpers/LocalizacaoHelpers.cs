@@ -14,7 +14,6 @@ namespace BelveTix.Helpers
             try
             {
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/LocalizacaoEntregador");
-                string Msg = string.Empty;
 
                 var http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var content = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(Dados), System.Text.Encoding.UTF8, "application/json");

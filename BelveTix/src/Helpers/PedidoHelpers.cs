@@ -18,7 +18,6 @@ namespace BelveTix.Helpers
             {
                 bool Retorno = false;
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/Pedido");
-                string Msg = string.Empty;
 
                 var Http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var Conteudo = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(Dados), System.Text.Encoding.UTF8, "application/Json");
@@ -34,7 +33,7 @@ namespace BelveTix.Helpers
 
                 return Retorno;
             }
-            catch (Exception Ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -49,7 +48,6 @@ namespace BelveTix.Helpers
             {
                 bool Retorno = false;
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/AvisoSonoroNovoPedido");
-                string Msg = string.Empty;
 
                 var Http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var Conteudo = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(Dados), System.Text.Encoding.UTF8, "application/Json");
@@ -65,7 +63,7 @@ namespace BelveTix.Helpers
 
                 return Retorno;
             }
-            catch (Exception Ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -81,7 +79,6 @@ namespace BelveTix.Helpers
             {
                 bool Retorno = false;
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/EncerrarAvisoSonoroNovoPedido");
-                string Msg = string.Empty;
 
                 var Http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var Conteudo = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(Dados), System.Text.Encoding.UTF8, "application/Json");
@@ -97,7 +94,7 @@ namespace BelveTix.Helpers
 
                 return Retorno;
             }
-            catch (Exception Ex)
+            catch (Exception)
             {
                 return false;
             }

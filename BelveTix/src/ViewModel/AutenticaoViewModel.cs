@@ -21,7 +21,6 @@ namespace BelveTix.ViewModel
                 Uri Uri = new Uri(new Config().GetApiUrl(Debug) + new Config().VersaoApi() + "/Autenticar/" + Login);
 
                 System.Diagnostics.Debug.WriteLine("Url autenticacao :" + new Config().GetApiUrl(Debug) + new Config().VersaoApi() + "/Autenticar/" + Login);
-                string json = string.Empty;
                 HttpClient client = new HttpClient { MaxResponseContentBufferSize = int.MaxValue };
 
                 // ConfigureAwait(false) means the code after this await may not run on the UI

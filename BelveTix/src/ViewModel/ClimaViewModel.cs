@@ -24,7 +24,6 @@ namespace BelveTix.ViewModel
 
                 System.Diagnostics.Debug.WriteLine("Url Clima:" + new Config().GetApiUrl(Debug) + new Config().VersaoApi() + "/GetClimaApp");
 
-                string json = string.Empty;
                 HttpClient client = new HttpClient { MaxResponseContentBufferSize = int.MaxValue };
 
                 var response = await client.GetAsync(Uri);
@@ -58,7 +57,6 @@ namespace BelveTix.ViewModel
 
                 Debug.WriteLine("Url Clima:" + "https://apitempo.inmet.gov.br/estacoes/T");
 
-                string json = string.Empty;
                 HttpClient client = new HttpClient { MaxResponseContentBufferSize = int.MaxValue };
 
                 var response = await client.GetAsync(Uri);
@@ -95,7 +93,6 @@ namespace BelveTix.ViewModel
 
                 Debug.WriteLine("BuscarDadosEstacaoAsync :" + "https://apitempo.inmet.gov.br/estacao/" + DataBusca + "/" + CodigoEstacao);
 
-                string json = string.Empty;
                 HttpClient client = new HttpClient { MaxResponseContentBufferSize = int.MaxValue };
 
                 var response = await client.GetAsync(Uri);
@@ -127,7 +124,6 @@ namespace BelveTix.ViewModel
         {
             try
             {
-                List<ClimaDTO> EstacoesProximas6Grau = new List<ClimaDTO>();
                 string CodigoMaisProximo = null;
                 double MenorDistancia = double.MaxValue;
 

@@ -25,7 +25,6 @@ namespace BelveTix.ViewModel
 
                 System.Diagnostics.Debug.WriteLine("Url historico de pedidos:" + new Config().GetApiUrl(Debug) + new Config().VersaoApi() + "/Historico/" + 0);
 
-                string json = string.Empty;
                 HttpClient client = new HttpClient
                 {
                     MaxResponseContentBufferSize = int.MaxValue

@@ -28,7 +28,6 @@ namespace BelveTix.ViewModel
 
                 System.Diagnostics.Debug.WriteLine("Url informar ocorrencia:" + new Config().GetApiUrl(Debug) + new Config().VersaoApi() + "/Ocorrencia/" + 0 + "/" + IdPedido);
 
-                string json = string.Empty;
                 HttpClient client = new HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 StringContent StoreContent = new StringContent(JsonConvert.SerializeObject(Dados), Encoding.UTF8, "application/Json");
 

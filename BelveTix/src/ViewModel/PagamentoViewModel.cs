@@ -24,7 +24,6 @@ namespace BelveTix.ViewModel
 
                 System.Diagnostics.Debug.WriteLine("Url pagamento:" + new Config().GetApiUrl(Debug) + new Config().VersaoApi() + "/Pagamento/" + 0);
 
-                string json = string.Empty;
                 HttpClient client = new HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 StringContent StoreContent = new StringContent(JsonConvert.SerializeObject(Dados), Encoding.UTF8, "application/Json");
 

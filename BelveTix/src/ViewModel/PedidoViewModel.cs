@@ -22,7 +22,6 @@ namespace BelveTix.ViewModel
                 // The address is the base URL for the chosen environment, then the API version,
                 // then the route. Debug switches only the base URL.
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/Pedido");
-                string Msg = string.Empty;
 
                 // A new client per call, with the response buffer limit raised to int.MaxValue so
                 // large order lists are not rejected for size.
@@ -42,13 +41,8 @@ namespace BelveTix.ViewModel
 
                 return Retorno;
             }
-            catch (Exception Erro)
+            catch (Exception)
             {
-                // The error details are read into locals and not passed on, so the caller sees
-                // only the null result.
-                string Mensagem = Erro.Message;
-                string Detalhe = Erro.StackTrace;
-                string Tipo = Erro.GetType().FullName;
                 return null;
             }
         }
@@ -65,7 +59,6 @@ namespace BelveTix.ViewModel
                 // The route carries a fixed 0 segment and no order id, so only the access data
                 // identifies what starts.
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/Iniciar/0");
-                string Msg = string.Empty;
 
                 var Http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var Conteudo = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(Dados), System.Text.Encoding.UTF8, "application/Json");
@@ -79,11 +72,8 @@ namespace BelveTix.ViewModel
 
                 return Retorno;
             }
-            catch (Exception Erro)
+            catch (Exception)
             {
-                string Mensagem = Erro.Message;
-                string Detalhe = Erro.StackTrace;
-                string Tipo = Erro.GetType().FullName;
                 return false;
             }
         }
@@ -98,7 +88,6 @@ namespace BelveTix.ViewModel
             {
                 bool Retorno = false;
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/Aguardar/0/" + IdPedido);
-                string Msg = string.Empty;
 
                 var Http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var Conteudo = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(Dados), System.Text.Encoding.UTF8, "application/Json");
@@ -112,11 +101,8 @@ namespace BelveTix.ViewModel
 
                 return Retorno;
             }
-            catch (Exception Erro)
+            catch (Exception)
             {
-                string Mensagem = Erro.Message;
-                string Detalhe = Erro.StackTrace;
-                string Tipo = Erro.GetType().FullName;
                 return false;
             }
         }
@@ -131,7 +117,6 @@ namespace BelveTix.ViewModel
             {
                 bool Retorno = false;
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/Finalizar/0/" + IdPedido);
-                string Msg = string.Empty;
 
                 var Http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var Conteudo = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(Dados), System.Text.Encoding.UTF8, "application/Json");
@@ -145,11 +130,8 @@ namespace BelveTix.ViewModel
 
                 return Retorno;
             }
-            catch (Exception Erro)
+            catch (Exception)
             {
-                string Mensagem = Erro.Message;
-                string Detalhe = Erro.StackTrace;
-                string Tipo = Erro.GetType().FullName;
                 return false;
             }
         }

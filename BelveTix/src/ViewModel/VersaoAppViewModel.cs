@@ -16,7 +16,6 @@ namespace BelveTix.ViewModel
             {
                 string Retorno = string.Empty;
                 Uri URI = new Uri((new Config().GetApiUrl(Debug)) + (new Config().VersaoApi()) + "/GetVersionApp");
-                string Msg = string.Empty;
 
                 var Http = new System.Net.Http.HttpClient { MaxResponseContentBufferSize = int.MaxValue };
                 var Resposta = await Http.GetAsync(URI);
@@ -33,11 +32,8 @@ namespace BelveTix.ViewModel
 
                 return Retorno;
             }
-            catch (Exception Erro)
+            catch (Exception)
             {
-                string Mensagem = Erro.Message;
-                string Detalhe = Erro.StackTrace;
-                string Tipo = Erro.GetType().FullName;
                 return null;
             }
         }

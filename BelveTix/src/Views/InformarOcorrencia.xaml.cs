@@ -26,7 +26,7 @@ namespace BelveTix.Views
             {
                 InitializeComponent();
             }
-            catch (Exception erro)
+            catch (Exception)
             {
             }
         }
@@ -38,7 +38,7 @@ namespace BelveTix.Views
                 base.OnAppearing();
                 GetPedidos();
             }
-            catch (Exception erro)
+            catch (Exception)
             {
             }
         }
@@ -131,7 +131,7 @@ namespace BelveTix.Views
                     PedidosCollection.ItemsSource = Model;
                 }
             }
-            catch (Exception erro)
+            catch (Exception)
             {
             }
         }
@@ -142,7 +142,7 @@ namespace BelveTix.Views
             {
                 LblNaoHaPedidos.IsVisible = true;
             }
-            catch (Exception erro)
+            catch (Exception)
             {
             }
         }
@@ -153,7 +153,7 @@ namespace BelveTix.Views
             {
                 LblNaoHaPedidos.IsVisible = false;
             }
-            catch (Exception erro)
+            catch (Exception)
             {
             }
         }
@@ -222,7 +222,7 @@ namespace BelveTix.Views
 
                 await PopupNavigation.Instance.PopAsync(true);
             }
-            catch (Exception erro)
+            catch (Exception)
             {
                 // Closes the loading popup opened at the start of the handler, so the page is not
                 // left blocked after a failure.

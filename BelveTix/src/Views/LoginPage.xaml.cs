@@ -112,9 +112,6 @@ namespace BelveTix.Views
                 // This pop runs for any exception, including one thrown before the loading popup
                 // was pushed.
                 await PopupNavigation.Instance.PopAsync(true);
-                var xMessage = Ex.Message;
-                var xStackTrace = Ex.StackTrace;
-                var xMessageTipo = Ex.GetType().FullName;
                 await DisplayAlert("Atenção!", Ex.Message, "Ok");
             }
         }
@@ -169,7 +166,7 @@ namespace BelveTix.Views
                     LblVersaoApp.Text = "Versão do aplicativo 1.0";
                 }
             }
-            catch (Exception Ex) { LblVersaoApp.Text = "Versão do aplicativo 1.0"; }
+            catch (Exception) { LblVersaoApp.Text = "Versão do aplicativo 1.0"; }
         }
 
         /// <summary>
