@@ -110,9 +110,9 @@ namespace BelveTix
                         if (Debug)
                         {
                             Json["Android"] = VersaoApp;
-                            using (var writer = new StreamReader(stream))
+                            using (var reader = new StreamReader(stream))
                             {
-                                File.WriteAllText(writer.ToString(), Json.ToString(Newtonsoft.Json.Formatting.Indented));
+                                File.WriteAllText(reader.ToString(), Json.ToString(Newtonsoft.Json.Formatting.Indented));
                             }
                         }
                         else
@@ -137,12 +137,12 @@ namespace BelveTix
         {
             try
             {
-                Location asd = await Geolocation.GetLastKnownLocationAsync();
+                Location Localizacao = await Geolocation.GetLastKnownLocationAsync();
 
                 // When no last known location exists, this throws and the method ends silently
                 // through the catch.
-                double Lat = asd.Latitude;
-                double Lng = asd.Longitude;
+                double Lat = Localizacao.Latitude;
+                double Lng = Localizacao.Longitude;
 
                 var EstacoesVwm = new ClimaViewModel();
                 var Estacoes = await EstacoesVwm.BuscarTodasEstacoesAsync();

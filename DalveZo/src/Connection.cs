@@ -98,7 +98,6 @@ namespace DalveZo
 
             #region VARIAVEIS
             string strConexao = string.Empty;
-            string strCnBanc1 = string.Empty;
             #endregion
 
             #region INTERNAL
@@ -124,25 +123,21 @@ namespace DalveZo
 
                 }
 
-                if (Lista[0].ToString().Split(':')[1].Equals("1"))
+                if (Lista[0].Split(':')[1].Equals("1"))
                 {
 
                     ArquivoConfig = ArquivoConfig.Replace("pmconfig.ini", "");
-                    strCnBanc1 = "Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + ArquivoConfig + Lista[2].ToString().Split(':')[1];
-
-                    strConexao = strCnBanc1;
+                    strConexao = "Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + ArquivoConfig + Lista[2].Split(':')[1];
 
                 }
 
-                if (Lista[0].ToString().Split(':')[1].Equals("2"))
+                if (Lista[0].Split(':')[1].Equals("2"))
                 {
 
                     if (MARS)
-                        strCnBanc1 = "Data Source=" + Lista[1].ToString().Split(':')[1] + "; Initial Catalog=" + Lista[2].ToString().Split(':')[1] + "; Persist Security Info=True; User ID=" + Usuario + "; Password=" + Senha + "; MultipleActiveResultSets=True;";
+                        strConexao = "Data Source=" + Lista[1].Split(':')[1] + "; Initial Catalog=" + Lista[2].Split(':')[1] + "; Persist Security Info=True; User ID=" + Usuario + "; Password=" + Senha + "; MultipleActiveResultSets=True;";
                     else
-                        strCnBanc1 = "Data Source=" + Lista[1].ToString().Split(':')[1] + "; Initial Catalog=" + Lista[2].ToString().Split(':')[1] + "; Persist Security Info=True; User ID=" + Usuario + "; Password=" + Senha;
-
-                    strConexao = strCnBanc1;
+                        strConexao = "Data Source=" + Lista[1].Split(':')[1] + "; Initial Catalog=" + Lista[2].Split(':')[1] + "; Persist Security Info=True; User ID=" + Usuario + "; Password=" + Senha;
 
                 }
 

@@ -24,12 +24,12 @@ namespace BelveTix.Droid.Services
 
                 // The sdk < 33 and sdk >= 33 blocks are exclusive, so exactly one of them runs per
                 // call.
-                var sdk = (int)Build.VERSION.SdkInt;
+                var sdk = Build.VERSION.SdkInt;
 
                 // Até Android 12L (SDK 32)
-                if (sdk < 33)
+                if (sdk < BuildVersionCodes.Tiramisu)
                 {
-                    if ((int)Build.VERSION.SdkInt >= 26)
+                    if (sdk >= BuildVersionCodes.O)
                     {
                         // Both branches call StartForegroundService, so the running check does not
                         // change which call is made.
@@ -51,7 +51,7 @@ namespace BelveTix.Droid.Services
                 }
 
                 // Android 13 (SDK 33) ou superior
-                if (sdk >= 33)
+                if (sdk >= BuildVersionCodes.Tiramisu)
                 {
                     if (!ServiceUtils.IsServiceRunning(context, Java.Lang.Class.FromType(typeof(TrackingService))))
                     {
@@ -81,12 +81,12 @@ namespace BelveTix.Droid.Services
                 var context = Android.App.Application.Context;
                 var intent = new Intent(context, typeof(TrackingService));
 
-                var sdk = (int)Build.VERSION.SdkInt;
+                var sdk = Build.VERSION.SdkInt;
 
                 // Até Android 12L (SDK 32)
-                if (sdk < 33)
+                if (sdk < BuildVersionCodes.Tiramisu)
                 {
-                    if ((int)Build.VERSION.SdkInt >= 26)
+                    if (sdk >= BuildVersionCodes.O)
                     {
                         context.StopService(intent);
                     }
@@ -97,7 +97,7 @@ namespace BelveTix.Droid.Services
                 }
 
                 // Android 13 (SDK 33) ou superior
-                if (sdk >= 33)
+                if (sdk >= BuildVersionCodes.Tiramisu)
                 {
                     context.StopService(intent);
                 }

@@ -48,7 +48,7 @@ namespace BelveTix.Droid.Services
 
         private Notification CriarNotificacao()
         {
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var manager = (NotificationManager)GetSystemService(NotificationService);
                 manager.CreateNotificationChannel(new NotificationChannel(IdCanal, "Rastreamento", NotificationImportance.Low));

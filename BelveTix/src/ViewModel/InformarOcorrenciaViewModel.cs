@@ -34,8 +34,7 @@ namespace BelveTix.ViewModel
                 var response = await client.PostAsync(Uri, StoreContent);
                 if (response.IsSuccessStatusCode)
                 {
-                    var obj = JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
-                    Retorno = obj;
+                    Retorno = JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
                 }
                 return Retorno;
             }

@@ -66,8 +66,7 @@ namespace BelveTix.ViewModel
 
                 if (Resposta.IsSuccessStatusCode)
                 {
-                    bool DTO = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await Resposta.Content.ReadAsStringAsync());
-                    Retorno = DTO;
+                    Retorno = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await Resposta.Content.ReadAsStringAsync());
                 }
 
                 return Retorno;
@@ -95,8 +94,7 @@ namespace BelveTix.ViewModel
 
                 if (Resposta.IsSuccessStatusCode)
                 {
-                    bool DTO = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await Resposta.Content.ReadAsStringAsync());
-                    Retorno = DTO;
+                    Retorno = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await Resposta.Content.ReadAsStringAsync());
                 }
 
                 return Retorno;
@@ -124,8 +122,7 @@ namespace BelveTix.ViewModel
 
                 if (Resposta.IsSuccessStatusCode)
                 {
-                    bool DTO = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await Resposta.Content.ReadAsStringAsync());
-                    Retorno = DTO;
+                    Retorno = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await Resposta.Content.ReadAsStringAsync());
                 }
 
                 return Retorno;

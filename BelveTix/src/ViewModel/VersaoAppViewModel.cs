@@ -24,10 +24,10 @@ namespace BelveTix.ViewModel
                 {
                     // The body must be a JSON string literal. A bare unquoted version text makes
                     // deserialization throw, and the result becomes null.
-                    string Dto = JsonConvert.DeserializeObject<string>(await Resposta.Content.ReadAsStringAsync());
+                    string Versao = JsonConvert.DeserializeObject<string>(await Resposta.Content.ReadAsStringAsync());
 
-                    if (Dto != null)
-                        Retorno = Dto;
+                    if (Versao != null)
+                        Retorno = Versao;
                 }
 
                 return Retorno;

@@ -58,7 +58,7 @@ namespace BelveTix.Views
                     SenhaUsuario = SessaoHelpers.UsuarioLogado.LoginUsuario
                 };
 
-                // Sorting by IiniciouEntrega in descending order puts the delivery started last at
+                // Sorting by IniciouEntrega in descending order puts the delivery started last at
                 // the top.
                 var ListaPedidos = (await new PedidoViewModel().Pedido(Debug, Acesso)).OrderByDescending(x => x.IniciouEntrega).ToList();
 

@@ -120,8 +120,8 @@ namespace BelveTix.Views
         {
             try
             {
-                var locationAssembly = typeof(App).GetTypeInfo().Assembly;
-                var stream = locationAssembly.GetManifestResourceStream("BelveTix.Data.VersaoApp.json");
+                var assembly = typeof(App).GetTypeInfo().Assembly;
+                var stream = assembly.GetManifestResourceStream("BelveTix.Data.VersaoApp.json");
                 var versaoApp = string.Empty;
                 JToken jToken;
                 using (var reader = new StreamReader(stream))

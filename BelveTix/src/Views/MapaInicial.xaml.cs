@@ -112,25 +112,25 @@ namespace BelveTix.Views
                 { Name = "Pizza Manager" };
 
                 // Map.
-                var navigator = new Mapsui.Map()
+                var map = new Mapsui.Map()
                 {
                     CRS = "EPSG:3857",
                     Transformation = new MinimalTransformation(),
                 };
-                navigator.Layers.Add(tileLayer);
+                map.Layers.Add(tileLayer);
 
                 // Scale bar widget.
-                navigator.Widgets.Add(new ScaleBarWidget(navigator) { TextAlignment = Alignment.Center, HorizontalAlignment = Mapsui.Widgets.HorizontalAlignment.Left, VerticalAlignment = Mapsui.Widgets.VerticalAlignment.Bottom });
+                map.Widgets.Add(new ScaleBarWidget(map) { TextAlignment = Alignment.Center, HorizontalAlignment = Mapsui.Widgets.HorizontalAlignment.Left, VerticalAlignment = Mapsui.Widgets.VerticalAlignment.Bottom });
 
                 // Assign the map to the MapView.
-                mapView.Map = navigator;
+                mapView.Map = map;
 
                 // Held in a field so later updates can check whether this exact layer is still in
                 // the map and add it back if not.
                 myLocationLayer = new MyLocationLayer(mapView);
 
                 // Add the MyLocationLayer to the map
-                navigator.Layers.Add(myLocationLayer);
+                map.Layers.Add(myLocationLayer);
             }
             catch (Exception)
             {

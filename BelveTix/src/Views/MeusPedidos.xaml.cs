@@ -312,10 +312,10 @@ namespace BelveTix.Views
             try
             {
                 await PopupNavigation.Instance.PushAsync(new LoadingPopup());
-                var CodPedido = (sender as Button).BindingContext as PedidoDTO;
+                var pedidoDTO = (sender as Button).BindingContext as PedidoDTO;
                 // CodPedido must be a numeric string. Otherwise Convert.ToInt32 throws and the
                 // catch only closes the popup.
-                int codigoPedido = Convert.ToInt32(CodPedido.CodPedido);
+                int codigoPedido = Convert.ToInt32(pedidoDTO.CodPedido);
                 var dto = new AcessoDTO
                 {
                     CodOrganizacao = SessaoHelpers.UsuarioLogado.CodOrganizacao,
@@ -336,8 +336,8 @@ namespace BelveTix.Views
             try
             {
                 await PopupNavigation.Instance.PushAsync(new LoadingPopup());
-                var CodPedido = (sender as Button).BindingContext as PedidoDTO;
-                int codigoPedido = Convert.ToInt32(CodPedido.CodPedido);
+                var pedidoDTO = (sender as Button).BindingContext as PedidoDTO;
+                int codigoPedido = Convert.ToInt32(pedidoDTO.CodPedido);
                 var dto = new AcessoDTO
                 {
                     CodOrganizacao = SessaoHelpers.UsuarioLogado.CodOrganizacao,
